@@ -116,9 +116,8 @@ namespace NETCommon
 					}
 					catch (Exception ex)
 					{
-						// The error event carries dir, the starting folder, not the subfolder that
-						// failed.
-						OnFileSearchEvent(new FileSearchEventArgs(rootDirectory, dir, "", ex));
+						// The error event carries the subfolder that failed.
+						OnFileSearchEvent(new FileSearchEventArgs(rootDirectory, item, "", ex));
 					}
 					Thread.Sleep(0);
 				}

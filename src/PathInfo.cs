@@ -92,9 +92,8 @@ namespace NETCommon
 			{
 				foreach (string server in lowerCheckList)
 				{
-					// This is a prefix test, so a server whose name only starts with a local name
-					// is also taken as local.
-					if (path.StartsWith(@"\\" + server))
+					// The server part must equal a local name or address.
+					if ((path + @"\").StartsWith(@"\\" + server + @"\"))
 						return false;
 				}
 				// Any other path that starts with a backslash counts as remote.

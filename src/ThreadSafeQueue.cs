@@ -127,11 +127,20 @@ namespace NETCommon
 		/// <returns>The matched T</returns>
 		public T Find(Predicate<T> pred)
 		{
-			// This reads the queue without taking the lock, so a concurrent enqueue or dequeue can
-			// make the enumeration throw.
-			foreach (T t in queue)
+			// The lock keeps a concurrent enqueue or dequeue from changing the queue during the walk.
+			if (AcquireLock())
 			{
-				if (pred(t)) return t;
+				try
+				{
+					foreach (T t in queue)
+					{
+						if (pred(t)) return t;
+					}
+				}
+				finally
+				{
+					ReleaseLock();
+				}
 			}
 			return null;
 		}

@@ -75,9 +75,12 @@ namespace NETCommon.UI
       else
       {
         // Visibility is set before the window state, so the form comes back restored and not
-        // minimized.
+        // minimized. The handler is off meanwhile: showing a minimized form may raise SizeChanged
+        // (Mono does), and the handler would hide it again.
+        frm.SizeChanged -= FormSizeChangedHandler;
         frm.Visible = true;
         frm.WindowState = FormWindowState.Normal;
+        frm.SizeChanged += FormSizeChangedHandler;
         frm.Activate();
         frm.Refresh();
       }

@@ -144,12 +144,11 @@ namespace NETCommon.Variables
     }
 
     /// <summary>
-    /// The replaceInvalidFileNameChars argument is not used; replacement always runs with
-    /// isFileName true.
+    /// Replacement of invalid characters, when asked for, runs with isFileName true.
     /// </summary>
     public string Solve(string template, string replaceWith, bool replaceInvalidFileNameChars)
     {
-      return Solve(template, true, replaceWith, true);
+      return Solve(template, replaceInvalidFileNameChars, replaceWith, true);
     }
 
     public string Solve(string template, bool replaceInvalidFileNameChars, string replacement, bool isFileName)

@@ -36,12 +36,9 @@ namespace NETCommon.UI.Utils
       return DisplayMessage(title, message, MessageBoxButtons.OK, MessageBoxIcon.Information);
     }
 
-    /// <summary>
-    /// Uses the Information icon, the same as DisplayMessage.
-    /// </summary>
     public static void DisplayWarning(string warning)
     {
-      DisplayMessage(title, warning, MessageBoxButtons.OK, MessageBoxIcon.Information);
+      DisplayMessage(title, warning, MessageBoxButtons.OK, MessageBoxIcon.Warning);
     }
 
     public static System.Windows.Forms.DialogResult AskYesNo(string question)
