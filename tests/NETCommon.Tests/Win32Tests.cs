@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using System.Runtime.InteropServices;
-using System.Threading.Tasks;
+using System.Threading;
 using NETCommon.Diag;
 using NETCommon.UI;
 using Xunit;
@@ -50,10 +50,11 @@ namespace NETCommon.Tests
 			MQ.PeekMessage();
 			Assert.Equal(0, PeekMessage(out msg, IntPtr.Zero, 0, 0, 0));
 
-			Task pump = Task.Run(() => MQ.GetMessage());
-			Assert.False(pump.Wait(200));
+			Thread pump = new Thread(MQ.GetMessage) { IsBackground = true };
+			pump.Start();
+			Assert.False(pump.Join(200));
 			PostThreadMessage(0, 0x0400, UIntPtr.Zero, IntPtr.Zero);
-			Assert.True(pump.Wait(5000));
+			Assert.True(pump.Join(5000));
 		}
 	}
 }
