@@ -67,9 +67,9 @@ namespace NETCommon
 			sid = Marshal.AllocHGlobal(cbsid);
 			if (LookupAccountName(null, accountName, sid, ref cbsid, domainName, ref cbdomainLength, ref use) == false)
 			{
-				// Marshal.GetLastWin32Error is the reliable way to read the error here, because
-				// the runtime may change the thread error between the call and GetLastError.
-				winErrorCode = GetLastError();
+				// The error is read through Marshal.GetLastWin32Error, because the runtime may
+				// change the thread error between the call and a GetLastError call.
+				winErrorCode = Marshal.GetLastWin32Error();
 				errorMessage = "An error occurred while Looking up the Account Name, Error Code: " + winErrorCode;
 			}
 			else
@@ -109,10 +109,10 @@ namespace NETCommon
 					System.Runtime.InteropServices.Marshal.FreeHGlobal(userRights[0].Buffer);
 					LsaClose(policyHandle);
 				}
-				// The sid buffer came from AllocHGlobal and is released here through FreeSid. It
-				// is not freed at all when the lookup fails.
-				FreeSid(sid);
 			}
+			// The sid buffer came from AllocHGlobal, so it is released through FreeHGlobal, also
+			// when the lookup fails.
+			Marshal.FreeHGlobal(sid);
 			// Returns 0 on success; otherwise the Win32 error code, which is also placed in
 			// errorMessage.
 			return winErrorCode;

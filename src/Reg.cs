@@ -169,7 +169,7 @@ namespace NETCommon
 				if (!Initialize()) return defValue;
 				// A missing value or key yields defValue. A string value such as "42" is also
 				// converted.
-				return Convert.ToInt32(Registry.GetValue(FormatPath(), name, defValue));
+				return Convert.ToInt32(Registry.GetValue(FormatPath(), name, defValue) ?? defValue);
 			}
 			catch
 			{
@@ -215,8 +215,9 @@ namespace NETCommon
 			try
 			{
 				if (!Initialize()) return defValue;
-				// A value stored as DWORD fails the string cast and gives the default.
-				return (string)Registry.GetValue(FormatPath(), name, defValue);
+				// A value stored as DWORD fails the string cast and gives the default; a missing key,
+				// for which GetValue gives null, gives it too.
+				return (string)Registry.GetValue(FormatPath(), name, defValue) ?? defValue;
 			}
 			catch
 			{

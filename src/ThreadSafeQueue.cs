@@ -27,7 +27,7 @@ namespace NETCommon
 			// relative to other enqueues is not guaranteed.
 			EnqueueDelegate del = new EnqueueDelegate(EnqueueFunction);
 			if (async)
-				del.BeginInvoke(t, null, null);
+				del.BeginInvoke(t, del.EndInvoke, null);
 			else
 				del.Invoke(t);
 		}

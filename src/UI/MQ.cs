@@ -11,8 +11,8 @@ namespace NETCommon.UI
     {
       public IntPtr hwnd;
       public uint message;
-      public uint wParam;
-      public uint lParam;
+      public IntPtr wParam;
+      public IntPtr lParam;
       public uint time;
       public POINT pt;
     }

@@ -262,8 +262,8 @@ typedef struct
 {
 	void *hwnd;
 	uint32_t message;
-	uint32_t wParam;
-	uint32_t lParam;
+	uintptr_t wParam;
+	intptr_t lParam;
 	uint32_t time;
 	int32_t x;
 	int32_t y;
@@ -289,7 +289,7 @@ static MSG take_front(void)
 	return msg;
 }
 
-int PostThreadMessage(uint32_t threadId, uint32_t message, uintptr_t wParam, uintptr_t lParam)
+int PostThreadMessage(uint32_t threadId, uint32_t message, uintptr_t wParam, intptr_t lParam)
 {
 	struct timespec now;
 	NODE *n = calloc(1, sizeof(NODE));
@@ -297,8 +297,8 @@ int PostThreadMessage(uint32_t threadId, uint32_t message, uintptr_t wParam, uin
 	(void)threadId;
 	clock_gettime(CLOCK_MONOTONIC, &now);
 	n->msg.message = message;
-	n->msg.wParam = (uint32_t)wParam;
-	n->msg.lParam = (uint32_t)lParam;
+	n->msg.wParam = wParam;
+	n->msg.lParam = lParam;
 	n->msg.time = (uint32_t)(now.tv_sec * 1000 + now.tv_nsec / 1000000);
 	pthread_mutex_lock(&queue_lock);
 	if (tail) tail->next = n;

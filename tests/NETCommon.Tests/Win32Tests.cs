@@ -46,7 +46,10 @@ namespace NETCommon.Tests
 		public void MessagePumpTakesPostedMessages()
 		{
 			MQ.MSG msg;
-			PostThreadMessage(0, 0x0400, UIntPtr.Zero, IntPtr.Zero);
+			PostThreadMessage(0, 0x0400, (UIntPtr)5, (IntPtr)7);
+			Assert.Equal(1, PeekMessage(out msg, IntPtr.Zero, 0, 0, 0));
+			Assert.Equal(new IntPtr(5), msg.wParam);
+			Assert.Equal(new IntPtr(7), msg.lParam);
 			MQ.PeekMessage();
 			Assert.Equal(0, PeekMessage(out msg, IntPtr.Zero, 0, 0, 0));
 

@@ -7,7 +7,7 @@ namespace NETCommon.UI.Utils
     public static string[] GetOpenFileNames(string filter, string initialFolder, string initialFileName,
       bool multiselect)
     {
-      OpenFileDialog openDlg = new OpenFileDialog();
+      using OpenFileDialog openDlg = new OpenFileDialog();
       openDlg.Multiselect = multiselect;
       if (initialFolder != null)
       {
@@ -58,7 +58,7 @@ namespace NETCommon.UI.Utils
     
     public static string GetSaveFileName(string filter, string initialFolder, string initialFileName)
     {
-      SaveFileDialog saveDlg = new SaveFileDialog();
+      using SaveFileDialog saveDlg = new SaveFileDialog();
       {
         if (filter != null)
           saveDlg.Filter = filter;
@@ -97,7 +97,7 @@ namespace NETCommon.UI.Utils
     
     public static string SelectFolder(string inititalFolder)
     {
-      FolderBrowserDialog folderDlg = new FolderBrowserDialog();
+      using FolderBrowserDialog folderDlg = new FolderBrowserDialog();
 
       // An empty or null folder leaves the dialog at its own default.
       if (inititalFolder != null && inititalFolder != "")
