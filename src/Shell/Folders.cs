@@ -54,7 +54,7 @@ namespace NETCommon.Shell
 		/// <summary>
 		/// Gets the My Computer special folder.
 		/// </summary>
-		public static string GetMAYComputerFolder()
+		public static string GetMyComputerFolder()
 		{
 			return Environment.GetFolderPath(Environment.SpecialFolder.MyComputer);
 		}

@@ -106,7 +106,7 @@ namespace NETCommon.Variables
         dictFolders["COMMON_APPDATA_FOLDER"] = this["COMMON_APPDATA_FOLDER"] = Shell.Folders.GetCommonAppDataFolder();
         dictFolders["MYDOCUMENTS_FOLDER"] = this["MYDOCUMENTS_FOLDER"] = Shell.Folders.GetMyDocumentsFolder();
         dictFolders["DESKTOP_FOLDER"] = this["DESKTOP_FOLDER"] = Shell.Folders.GetDesktopFolder();
-        dictFolders["MAYCOMPUTER_FOLDER"] = this["MAYCOMPUTER_FOLDER"] = Shell.Folders.GetMAYComputerFolder();
+        dictFolders["MAYCOMPUTER_FOLDER"] = this["MAYCOMPUTER_FOLDER"] = Shell.Folders.GetMyComputerFolder();
         dictFolders["TEMP_FOLDER"] = this["TEMP_FOLDER"] = Shell.Folders.GetTempFolder();
         dictFolders["PROGRAM_FILES_FOLDER"] = this["PROGRAM_FILES_FOLDER"] = System.Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles);
       }
