@@ -21,7 +21,7 @@ namespace NETCommon.App
 		{
 			try
 			{
-				string pcAddr = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonProgramFiles), "GalviVel");
+				string componentFolder = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonProgramFiles), "GalviVel");
 
 				int idx = args.Name.IndexOf(',');
 
@@ -31,7 +31,7 @@ namespace NETCommon.App
 
 				// LoadFile throws if the file is missing, and the catch returns null so the
 				// runtime reports its usual load failure.
-				Assembly assembly = System.Reflection.Assembly.LoadFile(Path.Combine(pcAddr, asmName));
+				Assembly assembly = System.Reflection.Assembly.LoadFile(Path.Combine(componentFolder, asmName));
 
 				return assembly;
 			}

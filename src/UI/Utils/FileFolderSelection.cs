@@ -95,14 +95,14 @@ namespace NETCommon.UI.Utils
       return GetSaveFileName(null);
     }
     
-    public static string SelectFolder(string inititalFolder)
+    public static string SelectFolder(string initialFolder)
     {
       using FolderBrowserDialog folderDlg = new FolderBrowserDialog();
 
       // An empty or null folder leaves the dialog at its own default.
-      if (inititalFolder != null && inititalFolder != "")
+      if (initialFolder != null && initialFolder != "")
       {
-        folderDlg.SelectedPath = inititalFolder;
+        folderDlg.SelectedPath = initialFolder;
       }
       if (folderDlg.ShowDialog() != DialogResult.OK)
       {
