@@ -51,9 +51,9 @@ namespace NETCommon
 					{
 						uint driveType = Convert.ToUInt32(mo.GetPropertyValue("DriveType"));
 						string name = Convert.ToString(mo.GetPropertyValue("Name"));
-						// DriveType 4 is a network drive. Names are kept as "z:" in lower case to
-						// match path.Substring(0, 2).
-						if (driveType == 4 /*DriveType.Network*/ && !string.IsNullOrEmpty(name))
+						// Win32_LogicalDisk numbers drive types as DriveType does. Names are kept as
+						// "z:" in lower case to match path.Substring(0, 2).
+						if (driveType == (uint)System.IO.DriveType.Network && !string.IsNullOrEmpty(name))
 							networkDrives.Add(name.ToLower());
 					}
 				}

@@ -190,7 +190,7 @@ namespace NETCommon
 			// at a position.
 			if (string.IsNullOrEmpty(str)) return Rectangle.Empty;
 
-			string[] pp = ("" + str).Split(',');
+			string[] pp = str.Split(',');
 			// Exactly four comma-separated fields are required; anything else gives
 			// Rectangle.Empty.
 			if (pp.Length != 4) return Rectangle.Empty;

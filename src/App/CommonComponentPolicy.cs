@@ -31,9 +31,7 @@ namespace NETCommon.App
 
 				// LoadFile throws if the file is missing, and the catch returns null so the
 				// runtime reports its usual load failure.
-				Assembly assembly = System.Reflection.Assembly.LoadFile(Path.Combine(componentFolder, asmName));
-
-				return assembly;
+				return Assembly.LoadFile(Path.Combine(componentFolder, asmName));
 			}
 			catch
 			{

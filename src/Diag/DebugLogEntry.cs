@@ -68,8 +68,7 @@ namespace NETCommon.Diag
 
 			// 訊息
 			log += "".PadRight(80, '-') + "\r\n";
-			// Trim also strips CR and LF, so this second Trim has nothing left to remove.
-			log += "Message: " + message.Trim().Trim('\r', '\n')  + "\r\n";
+			log += "Message: " + message.Trim()  + "\r\n";
 
 			// 最後發生的錯誤
 			if (ex != null)

@@ -54,7 +54,7 @@ namespace NETCommon.UI
     public static void PeekMessage()
     {
       MSG msg = new MSG();
-      if (PeekMessage(out msg, IntPtr.Zero, 0, 0, (uint)1) > 0)
+      if (PeekMessage(out msg, IntPtr.Zero, 0, 0, 1) > 0)
       {
         TranslateMessage(ref msg);
         DispatchMessage(ref msg);
