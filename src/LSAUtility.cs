@@ -23,8 +23,6 @@ namespace NETCommon
 		private static extern int LsaClose(IntPtr ObjectHandle);
 		[DllImport("advapi32.dll")]
 		private static extern int LsaNtStatusToWinError(int status);
-		[DllImport("kernel32.dll")]
-		private static extern int GetLastError();
 
 		private enum LSA_AccessPolicy : long
 		{

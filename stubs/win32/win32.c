@@ -1,7 +1,7 @@
 /*
  * Stand-in for the parts of Windows' kernel32, advapi32 and user32 that NETCommon calls.
  * It is not Windows: Mono reaches it through the dllmap entries of NETCommon.dll.config.
- * - kernel32: GetLastError, GlobalMemoryStatusEx (figures from /proc/meminfo).
+ * - kernel32: GlobalMemoryStatusEx (figures from /proc/meminfo).
  * - advapi32: LookupAccountName (the machine's user database; user id N is S-1-22-1-N),
  *   LsaOpenPolicy, LsaAddAccountRights and LsaClose on a text file of "SID right" lines
  *   (NETCOMMON_LSA_RIGHTS, else a file in the temp folder), LsaNtStatusToWinError, FreeSid.
@@ -27,18 +27,10 @@
 #define STATUS_NO_SUCH_PRIVILEGE 0xC0000060u
 #define WM_QUIT 0x0012
 
-static __thread int last_error;
-
-/* Mono's SetLastError reads errno, so both are set. */
+/* Mono's SetLastError reads errno, so the error is kept there. */
 static void set_last_error(int code)
 {
-	last_error = code;
 	errno = code;
-}
-
-int GetLastError(void)
-{
-	return last_error;
 }
 
 /* ---- kernel32 ---- */
